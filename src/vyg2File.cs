@@ -5,8 +5,6 @@ using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using COMLOAD= TorraNor.COM.FODM;
-using GISLOAD = TorraNor.COM.GIS;
-using TorraNor.UTIL;
 using COMMON= TorraNor.COM;
 using CNHVoyager2;
 using System.Diagnostics;
@@ -113,7 +111,7 @@ namespace TorraNor.FODDs.vyg2FOD
                 _task = value;
                 AddPropertyValue("Task", _task.OperationName);
                 AddPropertyValue("StartTime", _task.TaskStartTime.ToString());
-                AddPropertyValue("Acres", Globals.Instance.UOM.Convert(Task.AreaSummary, Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_ACREAGE), Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_HECTARES)).ToString("n2"));
+                AddPropertyValue("Acres", Globals.Instance.UOM.Convert(Task.AreaSummary, Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_HECTARES), Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_ACREAGE)).ToString("n2"));
 
                 Crop = (Crop)Globals.Instance.Crops[_task.CropID];
                 AddPropertyValue("LogName", LogName);

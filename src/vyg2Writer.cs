@@ -138,7 +138,7 @@ namespace TorraNor.FODDs.vyg2FOD {
             bool ret = false;
             try {
                 
-                Callback callback = new Callback(_callback);
+                FODMCallbackForwarder callback = new FODMCallbackForwarder(_callback);
                 // CreateSubKey opens or creates the key, so the key exists after any publish even
                 // when nothing is written to it.
                 RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\VB And VBA Program Settings\\FODM\\TorraNorVYG2\\RxExport");
