@@ -20,6 +20,16 @@ namespace TorraNor.FODDs.vyg2FOD
     }
 
     [ComVisible(true)]
+    public interface _vyg2AppliedReader
+    {
+    }
+
+    [ComVisible(true)]
+    public interface _vyg2ForageReader
+    {
+    }
+
+    [ComVisible(true)]
     public interface _vyg2Writer
     {
     }

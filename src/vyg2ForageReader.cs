@@ -1,0 +1,244 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using FODM = TorraNor.COM.FODM;
+using IO = System.IO;
+using CNH = CNHVoyager2;
+
+namespace TorraNor.FODDs.vyg2FOD {
+    /// <summary>
+    /// COM-visible reader that lists the forage harvesting tasks found in card folders and hands
+    /// the selected ones to the host to read.
+    /// </summary>
+    [ProgId("vyg2FOD.vyg2ForageReader")]
+    [Guid("2e87ab6d-6b10-4d90-96db-0b0effa40863")]
+    [ClassInterface(ClassInterfaceType.AutoDispatch)]
+    [Serializable]
+    public class vyg2ForageReader : FODM.IfoFODD, _vyg2ForageReader
+    {
+        #region members
+        private bool _canAdvanced = false;
+        private bool _canSelectProducts = false;
+        private bool _canSetSensors = false;
+        private bool _canSummarize = false;
+        private bool _multiSelect = true;
+        private string _context = "";
+        private string _language = "EN";
+        private string _name = "vyg2ForageReader";
+        private string _syncName = "";
+        private string _version = "";
+        #endregion
+        public vyg2ForageReader()
+        {
+        }
+
+        #region IfoFODD Members
+
+        public bool CanAdvanced
+        {
+            get { return _canAdvanced; }
+        }
+
+        public bool CanSelectProducts
+        {
+            get { return _canSelectProducts; }
+        }
+
+        public bool CanSetSensors
+        {
+            get { return _canSetSensors; }
+        }
+
+        public bool CanSummarize
+        {
+            get { return _canSummarize; }
+        }
+
+        public string Context
+        {
+            get { return _context; }
+            set { _context = value; }
+        }
+
+        public string Language
+        {
+            get { return _language; }
+            set { _language = value; }
+        }
+
+        public bool MultiSelect
+        {
+            get { return _multiSelect; }
+        }
+
+        public string Name
+        {
+            get { return _name; }
+        }
+
+        public string SyncName
+        {
+            get { return _syncName; }
+        }
+
+        public string Version
+        {
+            get { return _version; }
+        }
+
+        public bool LoadDeviceProperties(FODM.IfoDeviceLoader loader)
+        {
+            loader.AddDeviceProperty("Grower", "Grower", "");
+            loader.AddDeviceProperty("Task", "Task", "");
+            loader.AddDeviceProperty("Commodity", "Commodity", "");
+            loader.AddDeviceProperty("Farm", "Farm", "");
+            loader.AddDeviceProperty("Field", "Field", "");
+            loader.AddDeviceProperty("Load", "Load", "");
+            loader.AddDeviceProperty("Operator", "Operator", "");
+            loader.AddDeviceProperty("DataSet", "DataSet", "");
+            loader.AddDeviceProperty("SerialNumber", "Serial Number", "");
+            loader.AddDeviceProperty("Tag", "Tag", "");
+            loader.AddFilesProperty("Grower", "Grower", 100, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("Task", "Task", 70, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("Farm", "Farm", 100, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("Field", "Field", 120, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("Crop", "Crop", 70, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("StartTime", "StartTime", 80, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("Acres", "Acres", 70, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("LogName", "LogName", 70, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            loader.AddFilesProperty("Season", "Season", 70, FODM.FODM_ColumnAlignments.fodmLeftJustify, true);
+            return true;
+        }
+
+        public bool ReadFiles(FODM.IfoSummaryLoader sl, FODM.IfoFiles files, FODM.IfoCallBack callBack)
+        {
+            FODMCallbackForwarder cb = new FODMCallbackForwarder(callBack);
+            bool ret = true;
+
+            try
+            {
+                int nNumFiles = 0;
+
+                foreach (vyg2File file in files)
+                {
+                    if (file.Selected) nNumFiles++;
+                }
+
+                cb.StartProgress(FODM.FODM_ProgressTypes.fodmSequentialProgress, 0, nNumFiles * 100);
+
+                foreach (vyg2File file in files) {
+                    if (file.Selected) {
+                        ret = file.ReadAsForage(cb, (FODM.IfoSummaryLoader3)sl);
+                        cb.Offset += 100;
+                    }
+                    if (ret == false) break;
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.WriteLine(e.Message + "\r\n" + e.StackTrace);
+            }
+            cb.EndProgress();
+            return ret;
+        }
+
+        public bool ShowAdvanced()
+        {
+            if (_canAdvanced)
+            {
+                throw new Exception("The method or operation is not implemented.");
+            }
+
+            return true;
+        }
+
+        public bool ShowSummary()
+        {
+            if (_canAdvanced)
+            {
+                throw new Exception("The method or operation is not implemented.");
+            }
+
+            return true;
+        }
+
+        public bool ValidateFolder(FODM.IfoDeviceLoader oDeviceLoader, string sFolder, FODM.IfoCallBack oCallBack)
+        {
+            FODMCallbackForwarder cb = new FODMCallbackForwarder(oCallBack);
+
+            try
+            {
+                IO.DirectoryInfo diDir = new IO.DirectoryInfo(sFolder);
+
+                if (diDir.Exists)
+                {
+                    if (diDir.Extension.Equals(".cn1", StringComparison.OrdinalIgnoreCase))
+                    {
+                        ValidateOneFolder(diDir, oDeviceLoader, cb);
+                    }
+                    else
+                    {
+                        if (diDir.Name.Equals("Repository", StringComparison.OrdinalIgnoreCase))
+                        {
+                            ValidateOneFolder(diDir, oDeviceLoader, cb);
+                        }
+                        else
+                        {
+                            ValidateChildFolders(oDeviceLoader, cb, diDir, "*.cn1");
+                            ValidateChildFolders(oDeviceLoader, cb, diDir, "Repository");
+                        }
+                    }
+
+                    return true;
+                }
+
+                return false;
+            }
+            catch (Exception e)
+            {
+                Debug.WriteLine(e.Message);
+                cb.EndProgress();
+                return false;
+            }
+        }
+        #endregion
+
+        private void ValidateChildFolders(FODM.IfoDeviceLoader oDeviceLoader, FODMCallbackForwarder cb, IO.DirectoryInfo folder, string pattern) {
+            IO.DirectoryInfo[] arrDir = folder.GetDirectories(pattern, IO.SearchOption.TopDirectoryOnly);
+            cb.StartProgress(FODM.FODM_ProgressTypes.fodmSequentialProgress, 0, arrDir.Length * 100);
+            foreach (IO.DirectoryInfo index in arrDir) {
+                ValidateOneFolder(index, oDeviceLoader, cb);
+                cb.Offset += 100;
+            }
+            cb.EndProgress();
+        }
+
+        private void ValidateOneFolder(IO.DirectoryInfo index, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
+            CNH.ICNHV2Card card = COMInterop.Utils.CreateCardObject();
+            card.OpenCard(index.FullName);
+            foreach (CNH.ICNHV2Farm farm in card.FarmCollection) {
+                string id = farm.GrowerSUID;
+                CNH.CNHV2Grower grower = null;
+                Grower g = null;
+
+                if (card.GrowerCollection.IsGrowerInColl(ref id, ref grower))
+                {
+                    g = new Grower(grower.Name, grower.SUID);
+                }
+                else
+                {
+                    g = new Grower(farm.GrowerName, id);
+                }
+                foreach (CNH.ICNHV2Field field in farm.FieldCollection) {
+                    foreach (CNH.ICNHV2Task task in field.TaskCollection) {
+                        if (task.OperationType == CNH.CNHV2OperationType.cnhV2OperationTypeForageHarvesting) {
+                            Debug.WriteLine(task.Name + "\t" + task.SUID);
+                            vyg2File file = new vyg2File(index, card, g, farm, field, task);
+                            oDeviceLoader.Device.Files.Add(file);
+                        }
+                    }
+                }
+            }
+        }
+    }
+}
