@@ -57,24 +57,27 @@ namespace TorraNor.FODDs.vyg2FOD
             catch (NotImplementedException)
             {
             }
-            if (type == null && !_progIds.TryGetValue(progId, out type))
+            lock (_progIds)
             {
-                List<Assembly> assemblies = new List<Assembly>();
-                foreach (AssemblyName name in Assembly.GetExecutingAssembly().GetReferencedAssemblies())
-                    assemblies.Add(Assembly.Load(name));
-                assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
-                foreach (Assembly assembly in assemblies)
+                if (type == null && !_progIds.TryGetValue(progId, out type))
                 {
-                    if (assembly.IsDynamic) continue;
-                    foreach (Type candidate in assembly.GetExportedTypes())
+                    List<Assembly> assemblies = new List<Assembly>();
+                    foreach (AssemblyName name in Assembly.GetExecutingAssembly().GetReferencedAssemblies())
+                        assemblies.Add(Assembly.Load(name));
+                    assemblies.AddRange(AppDomain.CurrentDomain.GetAssemblies());
+                    foreach (Assembly assembly in assemblies)
                     {
-                        ProgIdAttribute attribute = (ProgIdAttribute)Attribute.GetCustomAttribute(candidate, typeof(ProgIdAttribute));
-                        if (attribute != null && attribute.Value == progId)
-                            type = candidate;
+                        if (assembly.IsDynamic) continue;
+                        foreach (Type candidate in assembly.GetExportedTypes())
+                        {
+                            ProgIdAttribute attribute = (ProgIdAttribute)Attribute.GetCustomAttribute(candidate, typeof(ProgIdAttribute));
+                            if (attribute != null && attribute.Value == progId)
+                                type = candidate;
+                        }
+                        if (type != null) break;
                     }
-                    if (type != null) break;
+                    _progIds[progId] = type;
                 }
-                _progIds[progId] = type;
             }
             return type == null ? null : Activator.CreateInstance(type);
         }
