@@ -70,10 +70,9 @@ namespace TorraNor.COM.FODM
     {
         public bool Answer = true;
         public readonly List<long> Reported = new List<long>();
-        public int Min, Max, Started, Ended;
-        public void StartProgress(FODM_ProgressTypes type, int min, int max) { Min = min; Max = max; Started++; }
+        public void StartProgress(FODM_ProgressTypes type, int min, int max) { }
         public bool Progress(long value) { Reported.Add(value); return Answer; }
-        public void EndProgress() { Ended++; }
+        public void EndProgress() { }
     }
 
     public class foDomain : IfoDomain
