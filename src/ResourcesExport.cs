@@ -81,7 +81,6 @@ namespace TorraNor.FODDs.vyg2FOD
         /// </summary>
         public bool Publishvyg2Rxs(FODM.IfoSummary3 summary, FODM.FODM_PublishFlags flags, FODM.IfoSyncFactory syncFactory, UOM.ImpsUOMValue gridSize, FODMCallbackForwarder callback)
         {
-            _summary = summary;
             UOM.ImpsUOMFactory uom = Globals.Instance.UOM;
             double cellSize = uom.Convert(gridSize.Value, gridSize, uom.GetUOM2(UOM.MPS_UOM_Units.UNITS_METERS));
             bool cont = true;
