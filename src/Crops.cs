@@ -19,7 +19,7 @@ namespace TorraNor.FODDs.vyg2FOD
             _crops.Add(new Crop(0, "Beans-Soybeans", "Beans", "Low", 13.0, 60.0));
             _crops.Add(new Crop(1, "Corn", "Corn", "High", 15.5, 56.0));
             _crops.Add(new Crop(2, "Wheat", "Cereal", "Low", 13.5, 60.0));
-            _crops.Add(new Crop(3, "Oats", "Cereal", "Low", 4.0, 32.0));
+            _crops.Add(new Crop(3, "Oats", "Cereal", "Low", 14.0, 32.0));
             _crops.Add(new Crop(4, "Rye-Winter", "Cereal", "Low", 14.0, 56.0));
             _crops.Add(new Crop(5, "Barley-Winter", "Cereal", "Low", 14.5, 48.0));
             _crops.Add(new Crop(6, "Sorghum", "Cereal", "Low", 15.5, 56.0));
@@ -67,7 +67,7 @@ namespace TorraNor.FODDs.vyg2FOD
             _crops.Add(new Crop(48, "Wheat-Spring", "Cereal", "Low", 13.5, 60.0));
             _crops.Add(new Crop(49, "Wheat-Winter", "Cereal", "Low", 13.5, 60.0));
             _crops.Add(new Crop(50, "Cotton", "Cotton", "Low", 33.0, 500.0));
-            _crops.Add(new Crop(51, "Cotton", "Cotton", "Low", 33.0, 500.0));
+            _crops.Add(new Crop(51, "Cotton 2", "Cotton", "Low", 33.0, 500.0));
             _crops.Add(new Crop(52, "Cotton 3", "Cotton", "Low", 33.0, 500.0));
             _crops.Add(new Crop(53, "Cotton 4", "Cotton", "Low", 33.0, 500.0));
             // This entry must stay last, because the indexer returns the last element for any code

@@ -953,7 +953,7 @@ namespace TorraNor.FODDs.vyg2FOD
                 }
                 else
                 {
-                    pUOM = factory.GetCommodityUOM(MPS_UOM_Units.kImpsUOMVolumeBu, MPS_UOM_Units.kImpsUOMMassKg, lbsToBale.Value, crop.TargetMC, false);
+                    pUOM = factory.GetCommodityUOM(MPS_UOM_Units.kImpsUOMVolumeBu, MPS_UOM_Units.kImpsUOMMassLb, lbsToBale.Value, crop.TargetMC, false);
                 }
                 pUOM.CalcAsTurnout = true;
                 // A crop named "None" is shown as "Cotton".

@@ -137,6 +137,7 @@ namespace TorraNor.FODDs.vyg2FOD {
             catch (Exception e)
             {
                 Debug.WriteLine(e.Message + "\r\n" + e.StackTrace);
+                ret = false;
             }
             cb.EndProgress();
             return ret;

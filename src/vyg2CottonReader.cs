@@ -149,9 +149,9 @@ namespace TorraNor.FODDs.vyg2FOD {
             }
             catch (Exception e)
             {
-                // Exceptions only go to debug output. ret keeps the value from the last completed
-                // read.
+                // Exceptions go to debug output, and the read is reported as failed.
                 Debug.WriteLine(e.Message + "\r\n" + e.StackTrace);
+                ret = false;
             }
             // Reached on both the normal and the exception path, so the host's progress display is
             // always closed.

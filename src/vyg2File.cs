@@ -356,6 +356,7 @@ namespace TorraNor.FODDs.vyg2FOD
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message + "\r\n" + ex.StackTrace);
+                cont = false;
             }
 
             return cont;
@@ -468,6 +469,7 @@ namespace TorraNor.FODDs.vyg2FOD
                                     }
                                 }
                                 if (form == CNHV2ProductForm.CNHV2_PF_LIQUID   ||
+                                    form == CNHV2ProductForm.CNHV2_PF_SLURRY   ||
                                     form == CNHV2ProductForm.CNHV2_PF_SOLID)
                                 {
                                     cbProd = sl.AddProduct(sUID,
@@ -610,6 +612,7 @@ namespace TorraNor.FODDs.vyg2FOD
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message + "\r\n" + ex.StackTrace);
+                cont = false;
             }
 
             return cont;
@@ -638,7 +641,7 @@ namespace TorraNor.FODDs.vyg2FOD
                     {
                         COMLOAD.IfoDomain domain = Factory.GetDomain(sl, this.Grower, this.Farm, this.Field);
                         COMLOAD.IfoMachine cbmachine = Factory.GetPicker(sl);
-                        COMMON.UOM.ImpsUOMValue mYield = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.UNITS_TONS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
+                        COMMON.UOM.ImpsUOMValue mYield = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.kImpsUOMMassLb, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                         foreach (ICNHV2Property property in dataset.PropertyCollection)
                         {
                             if (property.Type == CNHV2PropertyType.CNHV2_P_YIELD)
@@ -746,11 +749,13 @@ namespace TorraNor.FODDs.vyg2FOD
                         System.Diagnostics.Debug.WriteLine("     Total Count: " + dataset.DatasetSampleCollection.Count.ToString());
 #endif
                     }
+                    dataset.FreeSampleCollection();
                 }
             }
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message + "\r\n" + ex.StackTrace);
+                cont = false;
             }
 
             return cont;
@@ -885,11 +890,13 @@ namespace TorraNor.FODDs.vyg2FOD
                         System.Diagnostics.Debug.WriteLine("     Total Count: " + dataset.DatasetSampleCollection.Count.ToString());
 #endif
                     }
+                    dataset.FreeSampleCollection();
                 }
             }
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message + "\r\n" + ex.StackTrace);
+                cont = false;
             }
 
             return cont;

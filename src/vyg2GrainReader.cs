@@ -129,9 +129,9 @@ namespace TorraNor.FODDs.vyg2FOD {
                 }
             }
             catch (Exception e) {
-                // Exceptions are logged to debug output only, and ret still holds the last
-                // completed result.
+                // Exceptions are logged to debug output, and the read is reported as failed.
                 Debug.WriteLine(e.Message + "\r\n" + e.StackTrace);
+                ret = false;
             }
             // Runs after both success and exception, so progress is always ended.
             cb.EndProgress();

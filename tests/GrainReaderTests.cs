@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using TorraNor.COM.FODM;
+using TorraNor.COM.UOM;
 using TorraNor.FODDs.vyg2FOD;
 using Xunit;
 using static Cards;
@@ -85,6 +86,37 @@ public class GrainReaderTests
             FODM_MappableStates.FODM_MS_BAD_AREA_TOO_SMALL, FODM_MappableStates.FODM_MS_BAD_AREA_TOO_SMALL, FODM_MappableStates.FODM_MS_GOOD
         }, region.Sites.Select(s => s.State).ToArray());
         Assert.Equal(31, Total(region, "VYG2Combine/GrainFlow"), 6);
+    }
+
+    [Fact]
+    public void GrainProductsCarryTheCropsStandardMoisture()
+    {
+        string card = Path.Combine(NewFolder(), "O.cn1");
+        Write(card, Farm("F", "G", Field("FL", Task("T", Grain, "CropID=3", GrainSet(Flow(1, -93.1, 1, 20))))));
+
+        ImpsCommodityUOM oats = (ImpsCommodityUOM)Read(new vyg2GrainReader(), card, new foDeviceLoader()).Summary.Products["com3"].UOM;
+
+        Assert.Equal(new[] { 14.0, 32 }, new[] { oats.TargetMC, oats.Factor });
+    }
+
+    private class PlainLoader : IfoSummaryLoader
+    {
+        public IfoSummary3 Summary { get { return null; } }
+    }
+
+    [Fact]
+    public void ReadFilesIsFalseWhenTheHostsLoaderCannotLoadTheSummary()
+    {
+        string card = Path.Combine(NewFolder(), "L.cn1");
+        Write(card, Farm("F", "G", Field("FL", Task("T1", Grain, "CropID=1"), Task("T2", "cnhV2OperationTypeCottonHarvesting", "CropID=50"),
+            Task("T3", "CNHV2OperationType_Planting", "CropID=1"), Task("T4", "cnhV2OperationTypeForageHarvesting", "CropID=14"))));
+
+        foreach (IfoFODD reader in new IfoFODD[] { new vyg2GrainReader(), new vyg2CottonReader(), new vyg2AppliedReader(), new vyg2ForageReader() })
+        {
+            foDeviceLoader device = new foDeviceLoader();
+            reader.ValidateFolder(device, card, new foCallBack());
+            Assert.False(reader.ReadFiles(new PlainLoader(), device.Device.Files, new foCallBack()), reader.Name);
+        }
     }
 
     [Fact]

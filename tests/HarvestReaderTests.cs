@@ -35,8 +35,8 @@ public class HarvestReaderTests
         Assert.Equal(new[] { "Basket", "Picker", "CottonFlow", "Turnout" }, machine.Parts.Cast<IfoPart>().Select(p => p.Name));
         ImpsCommodityUOM given = (ImpsCommodityUOM)summary.Products["com50"].UOM;
         ImpsCommodityUOM missing = (ImpsCommodityUOM)summary.Products["com54"].UOM;
-        Assert.Equal(new[] { 0.24, 1 }, new[] { given.Factor, missing.Factor });
-        Assert.Equal(new[] { MPS_UOM_Units.kImpsUOMMassKg, MPS_UOM_Units.kImpsUOMVolumeBu }, new[] { given.Unit2, missing.Unit2 });
+        Assert.Equal(new[] { 480.0, 1 }, new[] { given.Factor, missing.Factor });
+        Assert.Equal(new[] { MPS_UOM_Units.kImpsUOMMassLb, MPS_UOM_Units.kImpsUOMVolumeBu }, new[] { given.Unit2, missing.Unit2 });
         Assert.True(given.CalcAsTurnout && missing.CalcAsTurnout);
         Assert.Equal("Cotton", summary.Products["com54"].Name);
 
