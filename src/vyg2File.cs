@@ -113,7 +113,7 @@ namespace TorraNor.FODDs.vyg2FOD
                 AddPropertyValue("StartTime", _task.TaskStartTime.ToString());
                 AddPropertyValue("Acres", Globals.Instance.UOM.Convert(Task.AreaSummary, Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_HECTARES), Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_ACREAGE)).ToString("n2"));
 
-                Crop = (Crop)Globals.Instance.Crops[_task.CropID];
+                Crop = Globals.Instance.Crops[_task.CropID];
                 AddPropertyValue("LogName", LogName);
                 AddPropertyValue("Season", _task.TaskStartTime.Year.ToString());
             }
@@ -242,7 +242,7 @@ namespace TorraNor.FODDs.vyg2FOD
                     {
                         COMLOAD.IfoDomain domain = Factory.GetDomain(sl, this.Grower, this.Farm, this.Field);
                         COMLOAD.IfoMachine cbmachine = Factory.GetHarvester(sl);
-                        COMLOAD.IfoProduct product = Factory.GetGrain(sl, (Crop)this.Crop);
+                        COMLOAD.IfoProduct product = Factory.GetGrain(sl, this.Crop);
 
                         sl.UpdateDeviceProperty("Grower", this.Grower.Name);
                         sl.UpdateDeviceProperty("Task", Globals.ReplaceBadCharacters(this.Task.OperationName));
@@ -648,7 +648,7 @@ namespace TorraNor.FODDs.vyg2FOD
                                 mYield.LoadValue((Double)property.Value, COMMON.UOM.MPS_UOM_Units.UNITS_MASS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                         }
 
-                        COMLOAD.IfoProduct product = Factory.GetCotton(sl, (Crop)this.Crop, mYield);
+                        COMLOAD.IfoProduct product = Factory.GetCotton(sl, this.Crop, mYield);
 
                         sl.UpdateDeviceProperty("Grower", this.Grower.Name);
                         sl.UpdateDeviceProperty("Task", Globals.ReplaceBadCharacters(this.Task.OperationName));
@@ -785,7 +785,7 @@ namespace TorraNor.FODDs.vyg2FOD
                     {
                         COMLOAD.IfoDomain domain = Factory.GetDomain(sl, this.Grower, this.Farm, this.Field);
                         COMLOAD.IfoMachine cbmachine = Factory.GetForageHarvester(sl);
-                        COMLOAD.IfoProduct product = Factory.GetForage(sl, (Crop)this.Crop);
+                        COMLOAD.IfoProduct product = Factory.GetForage(sl, this.Crop);
 
                         sl.UpdateDeviceProperty("Grower", this.Grower.Name);
                         sl.UpdateDeviceProperty("Task", Globals.ReplaceBadCharacters(this.Task.OperationName));
