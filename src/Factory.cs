@@ -117,7 +117,7 @@ namespace TorraNor.FODDs.vyg2FOD
             // Average working width from covered area over distance worked, e.g. 200 area units
             // over 50 distance units gives 4. It is the fallback width for data sets whose samples
             // carry no usable width.
-            double area = silos.Task.AreaSummary / silos.Task.InWorkDistance;
+            double defaultWidth = silos.Task.AreaSummary / silos.Task.InWorkDistance;
             double latOff = (minLatOff + maxLatOff) / 2;
             double width = maxLatOff - minLatOff;
             IfoMachine machine = GetBaseMachine(loader, offUOM, silos.Task.ImplementName, minLatOff, maxLatOff, minInlineOff);
@@ -180,10 +180,10 @@ namespace TorraNor.FODDs.vyg2FOD
                     // Liquid and chopped products go down the seeding path. Every other form goes
                     // to the applicator path, and each path keeps its own added flag.
                     if (form == CNHV2ProductForm.CNHV2ProductForm_Liquid || form == CNHV2ProductForm.CNHV2ProductForm_Chopped)
-                        seedingHasBeenAdded = AddAppRateDataSet(loader, silos, offUOM, minInlineOff, area,
+                        seedingHasBeenAdded = AddAppRateDataSet(loader, silos, offUOM, minInlineOff, defaultWidth,
                             latOff, machine, seedingCount, seedingHasBeenAdded, silo);
                     else
-                        appRateHasBeenAdded = AddAppRateDataSetApplicator(loader, silos, offUOM, minInlineOff, area,
+                        appRateHasBeenAdded = AddAppRateDataSetApplicator(loader, silos, offUOM, minInlineOff, defaultWidth,
                             latOff, machine, seedingCount, appRateHasBeenAdded, silo);
                 }
             }
@@ -305,11 +305,11 @@ namespace TorraNor.FODDs.vyg2FOD
 
         private static bool AddAppRateDataSetApplicator(IfoSummaryLoader3 loader, ChannelSet silos,
             ImpsUOM offUOM, double mchInlineOff, double defaultWidth, double mchLatOff, IfoMachine machine, 
-            int seedingCount, bool seedingHasBeenAdded, Channel silo)
+            int seedingCount, bool appRateHasBeenAdded, Channel silo)
         {
             // The applicator header is built only once. It covers every application rate channel
             // in the set, and later calls just return true.
-            if (!seedingHasBeenAdded)
+            if (!appRateHasBeenAdded)
             {
                 double inlineOff = 0;
                 double width = 0;
@@ -404,9 +404,9 @@ namespace TorraNor.FODDs.vyg2FOD
                     }
 
                 }
-                seedingHasBeenAdded = true;
+                appRateHasBeenAdded = true;
             }
-            return seedingHasBeenAdded;
+            return appRateHasBeenAdded;
         }
 
 
@@ -827,8 +827,8 @@ namespace TorraNor.FODDs.vyg2FOD
         /// </summary>
         private static IfoMachine GetBaseMachine(IfoSummaryLoader3 loader, ImpsUOM offUOM, string name, double minLatOff, double maxLatOff, double inlineOff)
         {
-            string Name = Guid.NewGuid().ToString();
-            IfoMachine machine = loader.AddMachine(Name, name, name, true);
+            string key = Guid.NewGuid().ToString();
+            IfoMachine machine = loader.AddMachine(key, name, name, true);
             machine.MaxWidth.LoadValue(maxLatOff - minLatOff, offUOM.Unit, MPS_UOM_Units.kImpsUOMValue);
             machine.Offset.Initialize(offUOM.Unit, 0, inlineOff, 0, maxLatOff - minLatOff);
             return machine;
@@ -839,7 +839,7 @@ namespace TorraNor.FODDs.vyg2FOD
             // Only a task with zero area, zero distance and zero samples is rejected, and the
             // caller then gets no machine.
             if (task.AreaSummary == 0 && task.InWorkDistance == 0 && task.InWorkSampleCount == 0) return false;
-            double area = task.AreaSummary / task.InWorkDistance;
+            double defaultWidth = task.AreaSummary / task.InWorkDistance;
             // Starting at double.MinValue lets the first Math.Max in GetDataSetLimits take any
             // real offset. If no data set raised it, the reset below turns it into 0.
             minInlineOff = double.MinValue;
@@ -847,7 +847,7 @@ namespace TorraNor.FODDs.vyg2FOD
             bool hasSectionData = false;
             foreach (ICNHV2Dataset ds in task.DatasetCollection)
             {
-                hasSectionData |= GetDataSetLimits(area, ds, offUOM, ref minInlineOff, ref minLatOff, ref maxLatOff);
+                hasSectionData |= GetDataSetLimits(defaultWidth, ds, offUOM, ref minInlineOff, ref minLatOff, ref maxLatOff);
             }
             if (minInlineOff <= double.MinValue) minInlineOff = 0;
             return true;
