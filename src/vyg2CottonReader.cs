@@ -239,8 +239,8 @@ namespace TorraNor.FODDs.vyg2FOD {
         private void ValidateChildFolders(FODM.IfoDeviceLoader oDeviceLoader, FODMCallbackForwarder cb, IO.DirectoryInfo folder, string pattern) {
             IO.DirectoryInfo[] arrDir = folder.GetDirectories(pattern, IO.SearchOption.TopDirectoryOnly);
             cb.StartProgress(FODM.FODM_ProgressTypes.fodmSequentialProgress, 0, arrDir.Length * 100);
-            foreach (IO.DirectoryInfo index in arrDir) {
-                ValidateOneFolder(index, oDeviceLoader, cb);
+            foreach (IO.DirectoryInfo cardFolder in arrDir) {
+                ValidateOneFolder(cardFolder, oDeviceLoader, cb);
                 cb.Offset += 100;
             }
             cb.EndProgress();
@@ -250,9 +250,9 @@ namespace TorraNor.FODDs.vyg2FOD {
         /// Opens one card and adds an entry for every cotton harvesting task under each farm and
         /// field. Other operation types are skipped.
         /// </summary>
-        private void ValidateOneFolder(IO.DirectoryInfo index, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
+        private void ValidateOneFolder(IO.DirectoryInfo cardFolder, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
             CNH.ICNHV2Card card = COMInterop.Utils.CreateCardObject();
-            card.OpenCard(index.FullName);
+            card.OpenCard(cardFolder.FullName);
             foreach (CNH.ICNHV2Farm farm in card.FarmCollection) {
                 string id = farm.GrowerSUID;
                 CNH.CNHV2Grower grower = null;
@@ -276,7 +276,7 @@ namespace TorraNor.FODDs.vyg2FOD {
                         if (task.OperationType == CNH.CNHV2OperationType.cnhV2OperationTypeCottonHarvesting) {
                             Debug.WriteLine(task.Name + "\t" + task.SUID);
                             // One Grower instance is shared by all tasks of the same farm.
-                            vyg2File file = new vyg2File(index, card, g, farm, field, task);
+                            vyg2File file = new vyg2File(cardFolder, card, g, farm, field, task);
                             oDeviceLoader.Device.Files.Add(file);
                         
                         }

@@ -207,16 +207,16 @@ namespace TorraNor.FODDs.vyg2FOD {
         private void ValidateChildFolders(FODM.IfoDeviceLoader oDeviceLoader, FODMCallbackForwarder cb, IO.DirectoryInfo folder, string pattern) {
             IO.DirectoryInfo[] arrDir = folder.GetDirectories(pattern, IO.SearchOption.TopDirectoryOnly);
             cb.StartProgress(FODM.FODM_ProgressTypes.fodmSequentialProgress, 0, arrDir.Length * 100);
-            foreach (IO.DirectoryInfo index in arrDir) {
-                ValidateOneFolder(index, oDeviceLoader, cb);
+            foreach (IO.DirectoryInfo cardFolder in arrDir) {
+                ValidateOneFolder(cardFolder, oDeviceLoader, cb);
                 cb.Offset += 100;
             }
             cb.EndProgress();
         }
 
-        private void ValidateOneFolder(IO.DirectoryInfo index, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
+        private void ValidateOneFolder(IO.DirectoryInfo cardFolder, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
             CNH.ICNHV2Card card = COMInterop.Utils.CreateCardObject();
-            card.OpenCard(index.FullName);
+            card.OpenCard(cardFolder.FullName);
             foreach (CNH.ICNHV2Farm farm in card.FarmCollection) {
                 string id = farm.GrowerSUID;
                 CNH.CNHV2Grower grower = null;
@@ -234,7 +234,7 @@ namespace TorraNor.FODDs.vyg2FOD {
                     foreach (CNH.ICNHV2Task task in field.TaskCollection) {
                         if (task.OperationType == CNH.CNHV2OperationType.cnhV2OperationTypeForageHarvesting) {
                             Debug.WriteLine(task.Name + "\t" + task.SUID);
-                            vyg2File file = new vyg2File(index, card, g, farm, field, task);
+                            vyg2File file = new vyg2File(cardFolder, card, g, farm, field, task);
                             oDeviceLoader.Device.Files.Add(file);
                         }
                     }

@@ -209,16 +209,16 @@ namespace TorraNor.FODDs.vyg2FOD {
         private void ValidateChildFolders(FODM.IfoDeviceLoader oDeviceLoader, FODMCallbackForwarder cb, IO.DirectoryInfo folder, string pattern) {
             IO.DirectoryInfo[] arrDir = folder.GetDirectories(pattern, IO.SearchOption.TopDirectoryOnly);
             cb.StartProgress(FODM.FODM_ProgressTypes.fodmSequentialProgress, 0, arrDir.Length * 100);
-            foreach (IO.DirectoryInfo index in arrDir) {
-                ValidateOneFolder(index, oDeviceLoader, cb);
+            foreach (IO.DirectoryInfo cardFolder in arrDir) {
+                ValidateOneFolder(cardFolder, oDeviceLoader, cb);
                 cb.Offset += 100;
             }
             cb.EndProgress();
 
         }
-        private void ValidateOneFolder(IO.DirectoryInfo index, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
+        private void ValidateOneFolder(IO.DirectoryInfo cardFolder, FODM.IfoDeviceLoader oDeviceLoader, FODM.IfoCallBack callback) {
             CNH.ICNHV2Card card = COMInterop.Utils.CreateCardObject();
-            card.OpenCard(index.FullName);
+            card.OpenCard(cardFolder.FullName);
             foreach (CNH.ICNHV2Farm farm in card.FarmCollection) {
                 string id = farm.GrowerSUID;
                 CNH.CNHV2Grower grower = null;
@@ -242,7 +242,7 @@ namespace TorraNor.FODDs.vyg2FOD {
                         // every task of the farm.
                         if (task.OperationType == CNH.CNHV2OperationType.cnhV2OperationTypeGrainTransfer) {
                             Debug.WriteLine(task.Name + "\t" + task.SUID);
-                            vyg2File file = new vyg2File(index, card, g, farm, field, task);
+                            vyg2File file = new vyg2File(cardFolder, card, g, farm, field, task);
                             oDeviceLoader.Device.Files.Add(file);
 
                         }
