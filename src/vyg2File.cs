@@ -155,7 +155,7 @@ namespace TorraNor.FODDs.vyg2FOD
         }
 
         //------------------------------------------------------------
-        #region _fileLog Interface
+        #region IfoFile Members
         public Boolean Cartesian
         {
             get { return _cartesian; }
@@ -397,9 +397,9 @@ namespace TorraNor.FODDs.vyg2FOD
                 if (region.Region.MachineUses.Count == 0)
                 {
                     region.AddMachineUse(cbmachine, null, "", true);
-                    foreach (COMLOAD.IfoContainerUse cont1 in region.Region.ContainerUses)
+                    foreach (COMLOAD.IfoContainerUse containerUse in region.Region.ContainerUses)
                     {
-                        COMLOAD.IfoContainer cbcontainer = cont1.Container;
+                        COMLOAD.IfoContainer cbcontainer = containerUse.Container;
                         XRef xRef = cbcontainer.XREF as XRef;
                         if (xRef != null)
                         {
@@ -529,7 +529,7 @@ namespace TorraNor.FODDs.vyg2FOD
                                 {
                                     use = region.AddProductUse(cbProd);
                                 }
-                                region.LinkProductToContainer(use, cont1, 1);
+                                region.LinkProductToContainer(use, containerUse, 1);
                             }
                         }
                     }
@@ -626,7 +626,7 @@ namespace TorraNor.FODDs.vyg2FOD
             COMMON.UOM.ImpsUOMValue mWidth = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.UNITS_DISTANCE, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
             COMMON.UOM.ImpsUOMValue mElev = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.UNITS_DEGREES, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
             COMMON.UOM.ImpsUOMValue mFlow = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.UNITS_TONS, COMMON.UOM.MPS_UOM_Units.UNITS_TIME_SECOND);
-            COMMON.UOM.ImpsUOMValue mMoisture = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.UNITS_PERCENT, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
+            COMMON.UOM.ImpsUOMValue mTurnout = (COMMON.UOM.ImpsUOMValue)Globals.Instance.UOM.GetUOMValue(COMMON.UOM.MPS_UOM_Units.UNITS_PERCENT, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
 
             Boolean cont = true;
             long lcount = 0;
@@ -676,7 +676,7 @@ namespace TorraNor.FODDs.vyg2FOD
                         }
 
                         mFlow = (COMMON.UOM.ImpsUOMValue)region.Region.SensorUses["VYG2Picker/CottonFlow"].Value;
-                        mMoisture = (COMMON.UOM.ImpsUOMValue)region.Region.SensorUses["VYG2Picker/Turnout"].Value;
+                        mTurnout = (COMMON.UOM.ImpsUOMValue)region.Region.SensorUses["VYG2Picker/Turnout"].Value;
 
                         // Note: some logs hold samples which are out of bounds (i.e., Longitude around -120.5 and Latitude around 25.5)
                         int countProblem = 0, countMappable = 0, countBadWidth = 0, countDisengaged = 0;
@@ -706,7 +706,7 @@ namespace TorraNor.FODDs.vyg2FOD
                             mWidth.LoadValue(sample.Width, COMMON.UOM.MPS_UOM_Units.UNITS_METERS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                             mElev.LoadValue(sample.Elevation, COMMON.UOM.MPS_UOM_Units.UNITS_METERS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                             mFlow.LoadValue(flow, COMMON.UOM.MPS_UOM_Units.UNITS_MASS, COMMON.UOM.MPS_UOM_Units.UNITS_TIME_SECOND);
-                            mMoisture.LoadValue(turnout, COMMON.UOM.MPS_UOM_Units.UNITS_PERCENT, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
+                            mTurnout.LoadValue(turnout, COMMON.UOM.MPS_UOM_Units.UNITS_PERCENT, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
 
                             bool IsEngaged = sample.WorkStatus == CNHV2WorkStatusType.CNHV2_WS_PROCESS_AREA;
                             COMMON.FODM.FODM_MappableStates mappableState = COMMON.FODM.FODM_MappableStates.FODM_MS_GOOD;
@@ -807,9 +807,9 @@ namespace TorraNor.FODDs.vyg2FOD
                         if (region.Region.MachineUses.Count == 0)
                         {
                             region.AddMachineUse(cbmachine, null, "", true);
-                            COMLOAD.IfoProductUse grainUse = region.AddProductUse(product);
+                            COMLOAD.IfoProductUse forageUse = region.AddProductUse(product);
                             COMLOAD.IfoContainerUse container = region.Region.ContainerUses[1];
-                            region.LinkProductToContainer(grainUse, container, 1.0);
+                            region.LinkProductToContainer(forageUse, container, 1.0);
                         }
 
                         mFlow = (COMMON.UOM.ImpsUOMValue)region.Region.SensorUses["VYG2ForageHarvester/CropFlow"].Value;
@@ -828,7 +828,7 @@ namespace TorraNor.FODDs.vyg2FOD
                             if (sample.Longitude < -120.4 && sample.Longitude > -120.6 && sample.Latitude > 25.5 && sample.Latitude < 25.6)
                                 continue;
 
-                            double grainFlow = 0, grainMoisture = 0;
+                            double cropFlow = 0, moisture = 0;
                             CNHV2Attribute attrib = null;
                             int i2 = 1;
                             for (; i2 <= sample.AttributeCollection.Count; i2++)
@@ -837,18 +837,18 @@ namespace TorraNor.FODDs.vyg2FOD
                                 String value = attrib.Value.ToString();
                             }
                             if (sample.AttributeCollection.IsAttributeInColl(CNHV2AttributeType.CNHV2_A_MASS_PER_TIME, ref attrib))
-                                grainFlow = Globals.Instance.UOM.Convert((Double)attrib.Value,
+                                cropFlow = Globals.Instance.UOM.Convert((Double)attrib.Value,
                                                                          Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_MASS),
                                                                          Globals.Instance.UOM.GetUOM2(COMMON.UOM.MPS_UOM_Units.UNITS_TONS));
                             if (sample.AttributeCollection.IsAttributeInColl(CNHV2AttributeType.CNHV2_A_MOISTURE, ref attrib))
-                                grainMoisture = (Double)attrib.Value;
+                                moisture = (Double)attrib.Value;
 
                             mAccum.LoadValue(sample.SamplingInterval, COMMON.UOM.MPS_UOM_Units.UNITS_TIME_SECOND, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                             mDist.LoadValue(sample.Distance, COMMON.UOM.MPS_UOM_Units.UNITS_METERS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                             mWidth.LoadValue(sample.Width, COMMON.UOM.MPS_UOM_Units.UNITS_METERS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
                             mElev.LoadValue(sample.Elevation, COMMON.UOM.MPS_UOM_Units.UNITS_METERS, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
-                            mFlow.LoadValue(grainFlow, COMMON.UOM.MPS_UOM_Units.UNITS_TONS, COMMON.UOM.MPS_UOM_Units.UNITS_TIME_SECOND);
-                            mMoisture.LoadValue(grainMoisture, COMMON.UOM.MPS_UOM_Units.UNITS_PERCENT, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
+                            mFlow.LoadValue(cropFlow, COMMON.UOM.MPS_UOM_Units.UNITS_TONS, COMMON.UOM.MPS_UOM_Units.UNITS_TIME_SECOND);
+                            mMoisture.LoadValue(moisture, COMMON.UOM.MPS_UOM_Units.UNITS_PERCENT, COMMON.UOM.MPS_UOM_Units.UNITS_MISC);
 
                             bool IsEngaged = sample.WorkStatus == CNHV2WorkStatusType.CNHV2_WS_PROCESS_AREA;
                             COMMON.FODM.FODM_MappableStates mappableState = COMMON.FODM.FODM_MappableStates.FODM_MS_GOOD;
