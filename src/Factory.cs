@@ -776,7 +776,7 @@ namespace TorraNor.FODDs.vyg2FOD
 
 
         /// <summary>
-        /// True for a task with no data sets.
+        /// True when every data set of the task is site verification, or it has none.
         /// </summary>
         private static bool IsOnlySiteVerification(ICNHV2Task task)
         {

@@ -225,7 +225,7 @@ namespace TorraNor.FODDs.vyg2FOD {
                 Grower g = null;
             
                 // Prefers the card's grower record. Otherwise it falls back to the farm's stored
-                // grower name with the farm's SUID.
+                // grower name with the farm's grower SUID.
                 if (card.GrowerCollection.IsGrowerInColl(ref id, ref grower))
                 {
                 
